@@ -3,19 +3,10 @@ using torneTec.EIF.Messages.Definitions.Interfaces;
 using TorneTec.Hbc.Data;
 using TorneTec.Hbc.Data.Helpers;
 using TorneTec.Hbc.Data.Helpers.Generator;
-using TorneTec.Hbc.Data.Helpers.Expression;
-using TorneTec.Hbc.Data.Helpers.Extensions.EvidationFramework;
 using TorneTec.Hbc.Data.Management;
 
 using torneTec.EIF.Messages.Definitions;
-using torneTec.EIF.Dataobject.Definitions.Messages;
-using torneTec.EIF.Dataobject.Definitions.Opcode;
-using torneTec.EIF.Dataobject.Definitions.SWModule;
 using torneTec.EIF.Tools;
-using torneTec.EIF.Tools.FileOperations.VIO.VioLineParser;
-using torneTec.EIF.Tools.FileOperations.Texts;
-using torneTec.EIF.Dataobject.Definitions.SWModuleParts.Label;
-using torneTec.EIF.Tools.Exceptions; 
 namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
 {
    /// <summary>
@@ -104,8 +95,8 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
          this.iGenOpcodeParserOpcodeModification = Access.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Datahandler_OpcodeParser_OpcodeModifier", Handle, Flags);
 
          // tools
-         this.iMessagesProgress = Handle.Get<IFMessagesProgress>() ?? torneTec.EIF.Messages.Definitions.Interfaces.IFMessagesProgressDefault;
-         this.iMessages = Handle.Get<IFMessages>() ?? torneTec.EIF.Messages.Definitions.Interfaces.IFMessagesDefault;
+         this.iMessagesProgress = Handle.Get<IFMessagesProgress>() ?? new torneTec.EIF.Messages.Definitions.Interfaces.IFMessagesProgressDefault();
+         this.iMessages = Handle.Get<IFMessages>() ?? new torneTec.EIF.Messages.Definitions.Interfaces.IFMessagesDefault();
        }
       
       public override string ToString()

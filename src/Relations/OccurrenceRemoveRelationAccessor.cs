@@ -6,11 +6,7 @@ using TorneTec.Hbc.Data.Helpers.RelationAccessor;
 using TorneTec.Hbc.Data;
 using TorneTec.Hbc.Data.Helpers;
 using TorneTec.Hbc.Data.Management;
-using TorneTec.Hbc.Data.Diagnostics;
-using TorneTec.Hbc.Data.Collections;
-using TorneTec.Hbc.Data.Types;
 
-using torneTec.EIF.Container;
 using torneTec.EIF.Tools;
 using torneTec.EIF.Datahandler.OccurrenceParser.Functions;
 
