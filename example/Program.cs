@@ -46,3 +46,28 @@ var occurrences = parser.GenerateMultiple(0, new List<IObjectBase> { M }).ToList
 Console.WriteLine($"1. parse [M]: occurrences at {Hex(occurrences)}");
 Console.WriteLine($"   parse [M] limited to 0x2011: occurrences at {Hex(parser.GenerateMultiple(0, new List<IObjectBase> { M }, new List<ulong> { 0x2011 }))}");
 var O1 = occurrences[0];
+
+// 2. Add O1 with a new opcode sequence N under parent P after its occurrence E, whose sequence S
+// holds op1 and op2.
+var occurrenceRelation = data.GetRelationAccessor("torneTec_EIF_SWModule_Occurrence");
+var modification = data.GetRelationAccessor("torneTec_EIF_Datahandler_Opcode_Modification");
+var segments = data.GetRelationAccessor("torneTec_EIF_Segment");
+var memory = data.GetRelationAccessor("torneTec_EIF_Memory");
+string Names(IEnumerable<IObjectBase> objects) => string.Join(", ", objects.Select(o => Get<string>(o, "Name")));
+string Ranges(IEnumerable<IObjectBase> objects) => string.Join(", ", objects.Select(o => $"0x{Get<ulong>(o, "Address"):X}+{Get<ulong>(o, "Size")}"));
+var P = new ObjectBase();
+var E = new ObjectBase();
+var S = new ObjectBase();
+occurrenceRelation.Add(E, P);
+opcodes.Add(S, E);
+opcodes.Add(new List<IObjectBase> { op1, op2 }, S);
+var N = new ObjectBase();
+Opcode(N, 0x200, 8);
+Set(E, "Name", "E");
+Set(O1, "Name", "O1");
+
+var added = adder.GenerateMultiple(1, O1, N, P, E, null);
+var B = modification.Children(O1).FirstOrDefault();
+Console.WriteLine($"2. add O1 under P after E: [{Names(added)}], OccErrorType {torneTec.EIF.Tools.Occurrence.OccurrenceParser.OccErrorType}");
+Console.WriteLine($"   P holds {Names(occurrenceRelation.Children(P))}; E and O1 share the block: {modification.Children(E).Contains(B)}");
+Console.WriteLine($"   block segment {Ranges(segments.Children(B))}, memory {Ranges(memory.Children(B))}");

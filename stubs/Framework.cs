@@ -76,6 +76,19 @@ namespace torneTec.EIF.Tools.Occurrence
             this.Handle = Handle;
             this.Flags = Flags;
             this.Access = Handle.Get<Access>();
+            DataAspect data = this.Access.DataAspect;
+            this.iRelOpcode = Handle.Get<IRelationAccessor>("torneTec_EIF_Opcode");
+            this.iRelOpcodeSequence = data.GetRelationAccessor("torneTec_EIF_Opcode_Sequence");
+            this.iRelOpcodeSequenceExecute = this.iRelOpcodeSequence;
+            this.iRelOpcodeInner = data.GetRelationAccessor("torneTec_EIF_Opcode_Inner");
+            this.iRelOccurrence = data.GetRelationAccessor("torneTec_EIF_SWModule_Occurrence");
+            this.iRelOpcodeModification = data.GetRelationAccessor("torneTec_EIF_Datahandler_Opcode_Modification");
+            this.iRelSegment = data.GetRelationAccessor("torneTec_EIF_Segment");
+            this.iRelMemory = data.GetRelationAccessor("torneTec_EIF_Memory");
+            this.iGenSegment = data.GetGenerator<IObjectBase>("torneTec_EIF_Segment", Handle);
+            this.iGenMemory = data.GetGenerator<IObjectBase>("torneTec_EIF_Memory", Handle);
+            this.iGenOpcodeParserOpcodeModification = data.GetGenerator<IObjectBase>("torneTec_EIF_Datahandler_OpcodeParser_OpcodeModifier", Handle, Flags);
+            this.iDatIsDeleted = data.GetDataAccessor<bool>("IsDeleted");
         }
     }
 }

@@ -7,7 +7,8 @@ namespace Tests
     /// <summary>
     /// The host's part, as the example does it: an Access given the plug-in's assembly, a handle
     /// and flags, and module M, a top node of torneTec_EIF_Opcode, with op1 reading
-    /// [0x2000, 0x2004), op2 writing [0x2010, 0x2012) and op3 accessing no memory.
+    /// [0x2000, 0x2004), op2 writing [0x2010, 0x2012) and op3 accessing no memory; parent P in
+    /// torneTec_EIF_SWModule_Occurrence with occurrence E, whose opcode sequence holds op1 and op2.
     /// </summary>
     internal class Scene
     {
@@ -17,6 +18,9 @@ namespace Tests
         internal readonly IRelationAccessor Opcodes;
         internal readonly IObjectBase M = new ObjectBase();
         internal readonly IObjectBase Op1, Op2, Op3;
+        internal readonly IObjectBase P = new ObjectBase();
+        internal readonly IObjectBase E = new ObjectBase();
+        internal readonly IRelationAccessor Occurrences, Modification, Segments, Memory;
 
         internal Scene()
         {
@@ -28,6 +32,12 @@ namespace Tests
             this.Op2 = this.Opcode(this.M, 0x104, 2);
             this.Accesses(this.Op2, "Write", 0x2010, 2);
             this.Op3 = this.Opcode(this.M, 0x106, 2);
+            this.Occurrences = this.Rel("torneTec_EIF_SWModule_Occurrence");
+            this.Modification = this.Rel("torneTec_EIF_Datahandler_Opcode_Modification");
+            this.Segments = this.Rel("torneTec_EIF_Segment");
+            this.Memory = this.Rel("torneTec_EIF_Memory");
+            this.Occurrences.Add(this.E, this.P);
+            this.Opcodes.Add(new List<IObjectBase> { this.Op1, this.Op2 }, this.Sequence(this.E));
         }
 
         internal IRelationAccessor Rel(string name) => this.Access.DataAspect.GetRelationAccessor(name);
@@ -55,6 +65,26 @@ namespace Tests
             this.Set(opcode, "SizeMem" + kind, size ?? 8);
             this.Set(opcode, "SizeMem" + kind + "Valid", size.HasValue);
         }
+
+        /// <summary>A new opcode sequence under parent in torneTec_EIF_Opcode.</summary>
+        internal IObjectBase Sequence(IObjectBase parent)
+        {
+            var sequence = new ObjectBase();
+            this.Opcodes.Add(sequence, parent);
+            return sequence;
+        }
+
+        /// <summary>A new opcode sequence holding one new opcode.</summary>
+        internal IObjectBase NewSequence(ulong address, ulong size)
+        {
+            var sequence = new ObjectBase();
+            this.Opcode(sequence, address, size);
+            return sequence;
+        }
+
+        internal IObjectBase Block(IObjectBase occurrence) => this.Modification.Children(occurrence).SingleOrDefault();
+
+        internal List<IObjectBase> Add(params object[] args) => this.Gen("torneTec_EIF_Datahandler_OccurrenceParser_OccurrenceAdder").GenerateMultiple(1, args).ToList();
 
         internal List<IObjectBase> Parse(params object[] args) => this.Gen("torneTec_EIF_Datahandler_OccurrenceParser").GenerateMultiple(0, args).ToList();
     }
