@@ -71,3 +71,8 @@ var B = modification.Children(O1).FirstOrDefault();
 Console.WriteLine($"2. add O1 under P after E: [{Names(added)}], OccErrorType {torneTec.EIF.Tools.Occurrence.OccurrenceParser.OccErrorType}");
 Console.WriteLine($"   P holds {Names(occurrenceRelation.Children(P))}; E and O1 share the block: {modification.Children(E).Contains(B)}");
 Console.WriteLine($"   block segment {Ranges(segments.Children(B))}, memory {Ranges(memory.Children(B))}");
+
+// 3. Update O1 with one argument: its block's memory is regenerated at a new address.
+var memoryBefore = Ranges(memory.Children(B));
+var updated = updater.GenerateMultiple(1, O1, new List<object> { "argument" });
+Console.WriteLine($"3. update O1: [{Names(updated)}]; block memory {memoryBefore} -> {Ranges(memory.Children(B))}; M holds memory {Ranges(memory.Children(M))}");

@@ -99,6 +99,19 @@ namespace torneTec.EIF.Dataobject
             });
         }
 
+        /// <summary>(handle, module, flags): Generate(border, [address, argument]) → an opcode sequence at address.</summary>
+        [GeneratorProvider("torneTec_EIF_Datahandler_ACM_Opcode_Sequence")]
+        public static IGenerator<IObjectBase> OpcodeSequence(IInitializationInfo initInfo, IList args)
+        {
+            Access access = initInfo.Access;
+            return new FuncGenerator((n, a) => Enumerable.Range(0, n).Select(_ =>
+            {
+                var sequence = new ObjectBase();
+                access.Set(sequence, "Address", (ulong)((IList)a[1])[0]);
+                return sequence;
+            }));
+        }
+
         private static IObjectBase Range(Access access, ulong address, ulong size)
         {
             var range = new ObjectBase();

@@ -1,6 +1,7 @@
 // Stand-in for the host framework's relation classes (torneTec.EIF), which can't be had here:
 // read-only views computed from the relations and objects they are built with, each a
 // [RelationAccessor] class built from (handle, ...).
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -145,5 +146,44 @@ namespace torneTec.EIF.Relations
             var wanted = this.constant.TopNodes.ToList();
             return Graph.Walk(this.relation, this.relation.Children(parent)).Where(wanted.Contains).ToList();
         }
+    }
+
+    /// <summary>(handle, first, second, callback, spec): TopNodes has, for each top node of first and of
+    /// second whose [Address, Address + Size) ranges overlap, what callback(start, end, both) builds,
+    /// or the first's object where it builds nothing. spec is not read.</summary>
+    [RelationAccessor("torneTec_EIF_Segmentable")]
+    public class Segmentable : RelationView
+    {
+        private readonly Access access;
+        private readonly IRelationAccessor first;
+        private readonly IRelationAccessor second;
+        private readonly Func<ulong, ulong, List<IObjectBase>, IObjectBase> callback;
+
+        public Segmentable(IList args)
+        {
+            this.access = ((Container)args[0]).Get<Access>();
+            this.first = (IRelationAccessor)args[1];
+            this.second = (IRelationAccessor)args[2];
+            this.callback = (Func<ulong, ulong, List<IObjectBase>, IObjectBase>)args[3];
+        }
+
+        public override IEnumerable<IObjectBase> TopNodes
+        {
+            get
+            {
+                var overlaps = new List<IObjectBase>();
+                foreach (IObjectBase a in this.first.TopNodes)
+                    foreach (IObjectBase b in this.second.TopNodes)
+                    {
+                        ulong start = Math.Max(this.access.Get<ulong>(a, "Address"), this.access.Get<ulong>(b, "Address"));
+                        ulong end = Math.Min(this.End(a), this.End(b));
+                        if (start < end)
+                            overlaps.Add(this.callback(start, end, new List<IObjectBase> { a, b }) ?? a);
+                    }
+                return overlaps;
+            }
+        }
+
+        private ulong End(IObjectBase obj) => this.access.Get<ulong>(obj, "Address") + this.access.Get<ulong>(obj, "Size");
     }
 }

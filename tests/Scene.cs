@@ -86,6 +86,8 @@ namespace Tests
 
         internal List<IObjectBase> Add(params object[] args) => this.Gen("torneTec_EIF_Datahandler_OccurrenceParser_OccurrenceAdder").GenerateMultiple(1, args).ToList();
 
+        internal List<IObjectBase> Update(params object[] args) => this.Gen("torneTec_EIF_Datahandler_OccurrenceParser_OccurrenceUpdater").GenerateMultiple(1, args).ToList();
+
         internal List<IObjectBase> Parse(params object[] args) => this.Gen("torneTec_EIF_Datahandler_OccurrenceParser").GenerateMultiple(0, args).ToList();
     }
 }
