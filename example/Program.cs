@@ -76,3 +76,9 @@ Console.WriteLine($"   block segment {Ranges(segments.Children(B))}, memory {Ran
 var memoryBefore = Ranges(memory.Children(B));
 var updated = updater.GenerateMultiple(1, O1, new List<object> { "argument" });
 Console.WriteLine($"3. update O1: [{Names(updated)}]; block memory {memoryBefore} -> {Ranges(memory.Children(B))}; M holds memory {Ranges(memory.Children(M))}");
+
+// 4. Remove O1 from P, deleting it.
+var removed = remover.Remove(new List<IObjectBase> { O1 }, P);
+string Deleted(IEnumerable<IObjectBase> objects) => string.Join(", ", objects.Select(o => Get<bool>(o, "IsDeleted")));
+Console.WriteLine($"4. remove [O1] from P: {(removed.Succeeded ? "Success" : "failed")}; P holds {Names(occurrenceRelation.Children(P))}");
+Console.WriteLine($"   IsDeleted of O1 {Deleted(new[] { O1 })}, block {Deleted(new[] { B })}, segment {Deleted(segments.Children(B))}, memory {Deleted(memory.Children(B))}");

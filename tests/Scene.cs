@@ -88,6 +88,8 @@ namespace Tests
 
         internal List<IObjectBase> Update(params object[] args) => this.Gen("torneTec_EIF_Datahandler_OccurrenceParser_OccurrenceUpdater").GenerateMultiple(1, args).ToList();
 
+        internal IResult Remove(List<IObjectBase> occurrences, IObjectBase parent) => this.Access.DataAspect.GetRelationAccessor("torneTec_EIF_Datahandler_OccurrenceParser_Remove", this.Handle, true, this.Flags).Remove(occurrences, parent);
+
         internal List<IObjectBase> Parse(params object[] args) => this.Gen("torneTec_EIF_Datahandler_OccurrenceParser").GenerateMultiple(0, args).ToList();
     }
 }

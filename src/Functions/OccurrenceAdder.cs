@@ -403,8 +403,7 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
 
 
                     // When the block has no segment or memory, only the occurrence and its block
-                    // objects are flagged and the method returns at once; occurrences later in eN
-                    // are not handled then.
+                    // objects are flagged, and the next occurrence in eN is handled.
                     if (!iSegment.Any() && !iMemory.Any())
                     {
                         if (iOpcodeModification != null)
@@ -414,7 +413,7 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
 
                         this.Tool.iDatIsDeleted.SetValue(iObjectOccurrence, true);
 
-                        return TorneTec.Hbc.Data.Helpers.Misc.Result.Success;
+                        continue;
                     }
 
                     // Occurrences of the same parent that share this block; the block is flagged
