@@ -20,7 +20,7 @@ foreach (object part in new object[] { parser, adder, updater, remover })
 
 void Set<T>(IObjectBase obj, string name, T value) => data.GetDataAccessor<T>(name).SetValue(obj, value);
 T Get<T>(IObjectBase obj, string name) => data.GetDataAccessor<T>(name).GetValue(obj);
-string Hex(IEnumerable<IObjectBase> objects) => string.Join(", ", objects.Select(o => o == null ? "null" : $"0x{Get<ulong>(o, "Address"):X}"));
+string Hex(IEnumerable<IObjectBase> objects) => string.Join(", ", objects.Select(o => $"0x{Get<ulong>(o, "Address"):X}"));
 IObjectBase Opcode(IObjectBase parent, ulong address, ulong size)
 {
     var opcode = new ObjectBase();

@@ -11,9 +11,9 @@ namespace Tests
         [Fact]
         public void GeneratorAskedWithNoListedShapeThrows()
         {
-            var access = new Access(typeof(torneTec.EIF.Datahandler.OccurrenceParser.Generator.Generators).Assembly);
+            var scene = new Scene();
 
-            Assert.Throws<NotSupportedException>(() => access.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Datahandler_OccurrenceParser", new Container()));
+            Assert.Throws<NotSupportedException>(() => scene.Access.DataAspect.GetGenerator<IObjectBase>("torneTec_EIF_Datahandler_OccurrenceParser", new Container()));
         }
     }
 }
