@@ -13,19 +13,15 @@ namespace torneTec.EIF.Relations
     internal static class Graph
     {
         /// <summary>starts and all that is reachable from them in relation, each once, depth first.</summary>
-        internal static List<IObjectBase> Walk(IRelationAccessor relation, IEnumerable<IObjectBase> starts)
+        internal static List<IObjectBase> Walk(IRelationAccessor relation, IEnumerable<IObjectBase> starts, List<IObjectBase> seen = null)
         {
-            var seen = new List<IObjectBase>();
-            var stack = new Stack<IObjectBase>(starts.Reverse());
-            while (stack.Count > 0)
-            {
-                IObjectBase node = stack.Pop();
-                if (seen.Contains(node))
-                    continue;
-                seen.Add(node);
-                foreach (IObjectBase child in relation.Children(node).Reverse())
-                    stack.Push(child);
-            }
+            seen = seen ?? new List<IObjectBase>();
+            foreach (IObjectBase node in starts)
+                if (!seen.Contains(node))
+                {
+                    seen.Add(node);
+                    Walk(relation, relation.Children(node), seen);
+                }
             return seen;
         }
 
