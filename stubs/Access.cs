@@ -64,6 +64,12 @@ namespace TorneTec.Hbc.Data
             return this.DataAspect.GetDataAccessor<T>(name).GetValue(obj);
         }
 
+        /// <summary>Address + Size: the end of obj's range.</summary>
+        internal ulong End(IObjectBase obj)
+        {
+            return this.Get<ulong>(obj, "Address") + this.Get<ulong>(obj, "Size");
+        }
+
         internal void Set<T>(IObjectBase obj, string name, T value)
         {
             this.DataAspect.GetDataAccessor<T>(name).SetValue(obj, value);

@@ -72,7 +72,7 @@ namespace torneTec.EIF.Dataobject
             {
                 var leaves = Graph.Leaves((IRelationAccessor)a[0]);
                 ulong start = leaves.Select(l => access.Get<ulong>(l, "Address")).DefaultIfEmpty().Min();
-                ulong end = leaves.Select(l => access.Get<ulong>(l, "Address") + access.Get<ulong>(l, "Size")).DefaultIfEmpty().Max();
+                ulong end = leaves.Select(access.End).DefaultIfEmpty().Max();
                 return Enumerable.Range(0, n).Select(_ =>
                 {
                     IObjectBase segment = Range(access, start, end - start);
@@ -94,7 +94,7 @@ namespace torneTec.EIF.Dataobject
             return new FuncGenerator((n, a) =>
             {
                 ulong size = Graph.Leaves((IRelationAccessor)a[0]).Aggregate(0UL, (sum, l) => sum + access.Get<ulong>(l, "Size"));
-                ulong start = access.Stored("torneTec_EIF_Memory").TopNodes.Select(m => access.Get<ulong>(m, "Address") + access.Get<ulong>(m, "Size")).DefaultIfEmpty(MemoryBase).Max();
+                ulong start = access.Stored("torneTec_EIF_Memory").TopNodes.Select(access.End).DefaultIfEmpty(MemoryBase).Max();
                 return Enumerable.Range(0, n).Select(i => Range(access, start + (ulong)i * size, size));
             });
         }

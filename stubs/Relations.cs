@@ -172,14 +172,12 @@ namespace torneTec.EIF.Relations
                     foreach (IObjectBase b in this.second.TopNodes)
                     {
                         ulong start = Math.Max(this.access.Get<ulong>(a, "Address"), this.access.Get<ulong>(b, "Address"));
-                        ulong end = Math.Min(this.End(a), this.End(b));
+                        ulong end = Math.Min(this.access.End(a), this.access.End(b));
                         if (start < end)
                             overlaps.Add(this.callback(start, end, new List<IObjectBase> { a, b }) ?? a);
                     }
                 return overlaps;
             }
         }
-
-        private ulong End(IObjectBase obj) => this.access.Get<ulong>(obj, "Address") + this.access.Get<ulong>(obj, "Size");
     }
 }
