@@ -101,13 +101,13 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
                         IEnumerable<IObjectBase> iObjNewOpcodes = iRelOpcodeInverse.Children(iObjFrom);
 
                         // When nothing is shared, the last opcode of the window end is used by
-                        // itself; if the end has no opcodes at all the inner loop stops, since
-                        // longer windows starting further right cannot fit either.
+                        // itself; if the end has no opcodes at all this window is skipped and the
+                        // next one of the same length is tried.
                         if (!iObjNewOpcodes.Any())
                         {
                             //if we just want to add it at the end of the sequence we just want to search for equality at the end
                             if (!iObjToOpcodes.Any())
-                                break;
+                                continue;
 
                             iObjNewOpcodes = new List<IObjectBase> { iObjToOpcodes.Last() };
                         }
@@ -183,8 +183,9 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
                     }
                     else
                     {
-                        // The generator returned no block; an empty list is returned but
-                        // OccErrorType stays None.
+                        // The generator returned no block, so the call fails with the generic
+                        // error.
+                        torneTec.EIF.Tools.Occurrence.OccurrenceParser.OccErrorType = torneTec.EIF.Tools.Occurrence.OccurrenceParser.ErrorTypes.Else;
                         return newOccurrences;
                     }
                 }
