@@ -256,7 +256,6 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
 
                 var iRelOpcodeSeqMod = this.Tool.Access.DataAspect.GetRelationAccessor("torneTec_EIF_TopNodes", this.Tool.Handle, iObjOpcodeSequenceBefore, this.Tool.iRelOpcode);
                 var iRelOpcodeInnMod = this.Tool.Access.DataAspect.GetRelationAccessor("torneTec_EIF_TopNodes", this.Tool.Handle, iObjOpcodeSequenceBefore, this.Tool.iRelOpcodeInner);
-                var iLstInnerTopNodes = iRelOpcodeInnMod.TopNodes;
                 var iSegCodeModif = this.Tool.iGenSegment.GenerateMultiple(1, iRelOpcodeInnMod, "OpcodeModification", SegmentFlag.Code);
                 var iMemCodeModif = this.Tool.iGenMemory.GenerateMultiple(1, iRelOpcodeSeqMod, MemoryFlag.Code);
 
@@ -321,10 +320,9 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
                 return noOccurrences;
             }
 
-            var iOCOrig = OpcodeSequenceFromBefore;
-            var iRelOpcodeSeqMod = this.Tool.Access.DataAspect.GetRelationAccessor("torneTec_EIF_TopNodes", this.Tool.Handle, iOCOrig, this.Tool.iRelOpcode);
+            var iRelOpcodeSeqMod = this.Tool.Access.DataAspect.GetRelationAccessor("torneTec_EIF_TopNodes", this.Tool.Handle, OpcodeSequenceFromBefore, this.Tool.iRelOpcode);
 
-            var iLstMemory = this.Tool.iRelMemory.Children(iOCOrig);
+            var iLstMemory = this.Tool.iRelMemory.Children(OpcodeSequenceFromBefore);
 
             var iMemFinal = this.Tool.iGenMemory.GenerateMultiple(1, iRelOpcodeSeqMod, MemoryFlag.Code);
 
@@ -338,9 +336,7 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
                                             NoInsertingIntersection, "First,Second,IntersectingSetInv");
             // Any overlap between the old memory and the regenerated memory rejects the update;
             // the new memory is deleted so no orphan stays behind.
-            var iCont = IntersectingSetInv.TopNodes;
-
-            if(iCont.Any())
+            if(IntersectingSetInv.TopNodes.Any())
             {
                 this.BaseTool.Delete(iMemFinal);
                 return noOccurrences;
@@ -390,7 +386,7 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
                     var iOpcodeModificationBorder = this.Tool.iRelOpcodeSequence.Children(iObjectOccurrence).FirstOrDefault();
 
                     List<IObjectBase> iSegment = new List<IObjectBase>();
-                    List<IObjectBase> iMemory = new List<IObjectBase>(); ;
+                    List<IObjectBase> iMemory = new List<IObjectBase>();
                     if (iOpcodeModification != null)
                     {
                         iSegment.AddRange(this.Tool.iRelSegment.Children(iOpcodeModification));

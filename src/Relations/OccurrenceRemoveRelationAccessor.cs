@@ -45,8 +45,6 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Relations
       this.Handle = Handle.Clone();
       this.Flags = Flags.Clone();
 
-      Handle.Get<Access>();
-
       this.performDelete = performDelete;
     }
 
