@@ -417,10 +417,8 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
                     // as deleted below, so they lose it too.
                     var iLstInList = this.Tool.iRelOccurrence.Children(iParent).Where(o => this.Tool.iRelOpcodeModification.Children(o).FirstOrDefault() == iOpcodeModification);
 
-                    // The list called non-moveable holds the occurrences whose IsMoveable is true;
-                    // the names are kept as they stand.
-                    var iNonMoveableList = iLstInList.Where(o => iDatMove.GetValue(o)).ToList();
-                    var iMoveableList = iLstInList.Where(o => !iDatMove.GetValue(o)).ToList();
+                    var iMoveableList = iLstInList.Where(o => iDatMove.GetValue(o)).ToList();
+                    var iNonMoveableList = iLstInList.Where(o => !iDatMove.GetValue(o)).ToList();
 
                     // Taken before the unlinking below, so the positions of the removed
                     // occurrences can still be looked up.
@@ -434,19 +432,19 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
                     if (iOpcodeModification != null)
                         this.Tool.iDatIsDeleted.SetValue(iOpcodeModification, true);
 
-                    for (int j = 0; j < iNonMoveableList.Count; j++)
-                        this.Tool.iRelOccurrence.Remove(iNonMoveableList[j], iParent);
+                    for (int j = 0; j < iMoveableList.Count; j++)
+                        this.Tool.iRelOccurrence.Remove(iMoveableList[j], iParent);
 
                     // Relinking is needed only when the shared block held both kinds, since only
                     // then are the remaining ones left with a gap to close.
-                    if (iNonMoveableList.Any() && iMoveableList.Any())
+                    if (iMoveableList.Any() && iNonMoveableList.Any())
                     {
-                        for (int j = 0; j < iNonMoveableList.Count; j++)
+                        for (int j = 0; j < iMoveableList.Count; j++)
                         {
-                            var next = iNonMoveableList[j];
+                            var iObjMoveable = iMoveableList[j];
 
                             IObjectBase iNext = null;
-                            int index = iLstInListList.IndexOf(next);
+                            int index = iLstInListList.IndexOf(iObjMoveable);
                             // The search starts at the occurrence itself; k == index matches only
                             // if its own IsMoveable is false, otherwise it finds the next such
                             // one. iNext stays null when there is none, and the occurrence is then
@@ -460,9 +458,9 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
                                 }
                             }
 
-                            iRelOccurrenceCorrect.Add(next, iParent, iNext);
+                            iRelOccurrenceCorrect.Add(iObjMoveable, iParent, iNext);
 
-                            this.Tool.iDatIsDeleted.SetValue(next, true);
+                            this.Tool.iDatIsDeleted.SetValue(iObjMoveable, true);
                         }
                     }
                     
