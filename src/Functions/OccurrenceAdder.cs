@@ -445,10 +445,9 @@ namespace torneTec.EIF.Datahandler.OccurrenceParser.Functions
 
                             IObjectBase iNext = null;
                             int index = iLstInListList.IndexOf(iObjMoveable);
-                            // The search starts at the occurrence itself; k == index matches only
-                            // if its own IsMoveable is false, otherwise it finds the next such
-                            // one. iNext stays null when there is none, and the occurrence is then
-                            // added at the end.
+                            // The search starts at the occurrence itself, which is moveable, so it
+                            // finds the next occurrence whose IsMoveable is false. iNext stays null
+                            // when there is none, and the occurrence is then added at the end.
                             for (int k = index; k < iLstInListList.Count; k++)
                             {
                                 if (!iDatMove.GetValue(iLstInListList[k]))
